@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PelviVio.Debug;
-using PelviVio.Exceptions;
 using PelviVio.Types;
 using UnityEngine;
 using System.Linq;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using PelviVio.Pooling;
 using PelviVio.Debug;
-using PelviVio.Audio;
 using System.Collections;
 using System.Linq;
 using UnityEngine.Audio;

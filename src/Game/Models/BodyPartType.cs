@@ -1,0 +1,9 @@
+namespace Game
+{
+	public enum BodyPartType
+	{
+		Upper,
+		Mid,
+		Lower
+	}
+}

@@ -1,0 +1,9 @@
+namespace PelviVio.Pooling
+{
+    public interface IPoolable
+    {
+        void OnSpawn(PoolManager pool);
+
+        void OnRecycle(PoolManager pool);
+    }
+}

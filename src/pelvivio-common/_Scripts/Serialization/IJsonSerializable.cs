@@ -1,0 +1,9 @@
+namespace PelviVio.Serialization
+{
+    public interface IJsonSerializable
+    {
+        void FromJsonElement(JsonElement element);
+
+        JsonElement ToJsonElement(JsonPool pool);
+    }
+}
