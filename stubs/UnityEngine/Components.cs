@@ -41,12 +41,13 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
+		private float _volume = 1f;
 		public bool playOnAwake = true;
 		public float time;
 		[NonSerialized] private bool _playing;
 
 		public bool isPlaying { get { return _playing; } }
+		public float volume { get { return _volume; } set { _volume = Mathf.Clamp01( value ); } }
 
 		public void Play()
 		{

@@ -196,6 +196,16 @@ namespace UnityEngine
 
 		public bool CompareTag( string tag ) { return this.tag == tag; }
 
+		public static GameObject Find( string name )
+		{
+			foreach ( var go in World.Objects )
+			{
+				if ( go.name == name && go.activeInHierarchy )
+					return go;
+			}
+			return null;
+		}
+
 		public static GameObject FindWithTag( string tag )
 		{
 			foreach ( var go in World.Objects )

@@ -38,8 +38,10 @@ namespace Game.Tests
 			Play.Until( () => scene.Controller.PlayerDistance < 16f );
 			Play.Frames( 1 );
 			Assert.True( Time.timeScale < 0.5f );
+			var pukes = scene.Pukes.GetComponentsInChildren<ParticleSystem>();
+			Assert.DoesNotContain( pukes, p => p.isPlaying );
 			bool puked = false;
-			Play.Until( () => ( puked |= scene.Pukes.GetComponentsInChildren<ParticleSystem>().Any( p => p.isPlaying ) ) && scene.RoundOver.gameObject.activeSelf );
+			Play.Until( () => ( puked |= pukes.Any( p => p.isPlaying ) ) && scene.RoundOver.gameObject.activeSelf );
 
 			Assert.True( scene.LeftWon.activeSelf );
 			Assert.False( scene.RightWon.activeSelf || scene.Draw.activeSelf );

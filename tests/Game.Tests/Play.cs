@@ -16,12 +16,17 @@ namespace Game.Tests
 	{
 		public const float Frame = 1f / 60f;
 
-		public static JoustScene Scene()
+		public static void NewWorld()
 		{
 			Engine.Reset();
 			// Locator's static flag outlives the destroyed world, as it would across a second scene load in Unity.
 			typeof( Locator ).GetField( "_Initialized", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, false );
 			UnityEngine.Random.seed = 7;
+		}
+
+		public static JoustScene Scene()
+		{
+			NewWorld();
 			var scene = JoustScene.Build();
 			Frames( 1 );
 			return scene;
