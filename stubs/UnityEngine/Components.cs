@@ -92,12 +92,7 @@ namespace UnityEngine
 			_floats[ id ] = dampTime > 0f ? Mathf.Lerp( current, value, deltaTime / dampTime ) : value;
 		}
 
-		public float GetFloat( int id )
-		{
-			_floats.TryGetValue( id, out var value );
-			return value;
-		}
-
+		// No state machine runs here for a trigger to move on.
 		public void SetTrigger( int id ) { }
 	}
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 	// The host's side of the engine: it runs the frames and presses the keys.
 	public static class Engine
 	{
-		public static int frameCount { get; private set; }
+		internal static int frameCount { get; private set; }
 
 		// Presses a key for the next frame.
 		public static void Press( KeyCode key ) { Input._pending.Add( key ); }
