@@ -162,9 +162,10 @@ namespace UnityEngine
 				{
 					Activate( component );
 				}
-				else if ( component is Behaviour behaviour && behaviour._enabled )
+				else if ( component is Behaviour behaviour )
 				{
-					Disable( behaviour );
+					if ( behaviour._enabled )
+						Disable( behaviour );
 					Coroutines.RemoveAll( c => c._owner == behaviour );
 				}
 			}
