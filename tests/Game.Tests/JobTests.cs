@@ -47,6 +47,8 @@ namespace Game.Tests
 			Assert.False( scene.RightWon.activeSelf || scene.Draw.activeSelf );
 			Assert.True( Play.Seated( left ) );
 			Assert.False( Play.Seated( right ) );
+			Assert.True( right.Knight.Animator.RigidbodiesEnabled );
+			Assert.False( left.Knight.Animator.RigidbodiesEnabled || left.Knight.GetComponentsInChildren<LanceModel>()[ 0 ].Animator.RigidbodiesEnabled );
 			Assert.Single( Play.Stumps( right ) );
 			Assert.Empty( Play.Stumps( left ) );
 

@@ -28,7 +28,7 @@ public class AnimationBoard : MonoBehaviour
     }
 
     public bool RigidbodiesEnabled {
-        get { return m_Rigidbodies[0].isKinematic; }
+        get { return !m_Rigidbodies[0].isKinematic; }
         set
         {
             for (int i = 0; i < m_Rigidbodies.Length; i++)

@@ -34,7 +34,7 @@ public class PoleAnimation : MonoBehaviour
 
     public bool RigidbodiesEnabled
     {
-        get{return m_Rigidbodies[0].isKinematic;}
+        get{return !m_Rigidbodies[0].isKinematic;}
         set
         {
             for (int i = 0; i < m_Rigidbodies.Length; i++)
