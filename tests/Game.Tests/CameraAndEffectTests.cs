@@ -94,6 +94,9 @@ namespace Game.Tests
 			var pool = GameObject.Find( "Blood Pool(Clone)" );
 			Assert.NotNull( pool );
 			Assert.Equal( 0f, pool.transform.position.y, 2 );
+
+			scene.Pool.Recycle( gore );
+			Assert.Null( GameObject.Find( "Blood Pool(Clone)" ) );
 		}
 
 		[Fact]

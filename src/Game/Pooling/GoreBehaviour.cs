@@ -22,6 +22,7 @@ namespace Game
 
 		private PoolManager _pool;
 		private GameObject _bloodPool;
+		private GameObject _chunkBloodPool;
 
 		public void ReleaseTheGore( Vector3 direction )
 		{
@@ -42,9 +43,9 @@ namespace Game
 			RaycastHit hitInfo;
 			if (Physics.Raycast( m_RigidBody.transform.position + Vector3.up, Vector3.down, out hitInfo, 3f, m_LayerMask  ))
 			{
-				_bloodPool = _pool.Spawn( m_BloodPoolPrefab );
-				_bloodPool.transform.position = hitInfo.point;
-				_bloodPool.transform.eulerAngles = new Vector3( 0f, Random.Range( 0f, 360f ), 0f );
+				_chunkBloodPool = _pool.Spawn( m_BloodPoolPrefab );
+				_chunkBloodPool.transform.position = hitInfo.point;
+				_chunkBloodPool.transform.eulerAngles = new Vector3( 0f, Random.Range( 0f, 360f ), 0f );
 			}
 			if (Physics.Raycast( transform.position + Vector3.up, Vector3.down, out hitInfo, 3f, m_LayerMask ))
 			{
@@ -71,6 +72,11 @@ namespace Game
 			{
 				_pool.Recycle( _bloodPool );
 				_bloodPool = null;
+			}
+			if ( _chunkBloodPool != null )
+			{
+				_pool.Recycle( _chunkBloodPool );
+				_chunkBloodPool = null;
 			}
 			_pool = null;
 			m_RigidBody.transform.SetParentAndResetLocal( transform );
