@@ -156,6 +156,14 @@ namespace UnityEngine
 		public float farClipPlane = 1000f;
 		public float aspect = 16f / 9f;
 		public Matrix4x4 projectionMatrix;
+		public float depth;
+		public RenderTexture targetTexture;
+		public bool allowHDR;
+		public CameraClearFlags clearFlags;
+		public Color backgroundColor;
+		public int cullingMask;
+		public RenderingPath renderingPath;
+		public bool useOcclusionCulling;
 	}
 
 	public static class GL

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using PelviVio.Pooling;
 using UnityEngine;
 using Xunit;
@@ -38,6 +39,9 @@ namespace Game.Tests
 		{
 			var scene = Play.Scene();
 			Play.BeginRound( scene );
+			// As a designer sets it on the component: the hidden camera takes it.
+			typeof( ObliqueCamera ).GetField( "m_FieldOfView", BindingFlags.Instance | BindingFlags.NonPublic )
+				.SetValue( Camera( scene.PlayerARig ).GetComponent<ObliqueCamera>(), 40f );
 			Play.Frames( 1 );
 			Assert.True( scene.PlayerARig.IsRendering && scene.PlayerBRig.IsRendering );
 			Assert.False( scene.LinkedRig.IsRendering );
@@ -45,6 +49,7 @@ namespace Game.Tests
 			Assert.Equal( 0f, projection[ 0, 2 ], 4 );
 			Assert.Equal( 0.4f, projection[ 1, 2 ], 4 );
 			Assert.Equal( -1f, projection[ 3, 2 ] );
+			Assert.Equal( 1f / Mathf.Tan( 20f * Mathf.Deg2Rad ), projection[ 1, 1 ], 4 );
 
 			Play.Until( () => scene.Controller.PlayerDistance < 6f );
 			Play.Frames( 1 );

@@ -80,6 +80,18 @@ namespace Game
 		
 		void OnPreCull() 
 		{ 
+			m_Camera.depth = m_Depth;
+			m_Camera.targetTexture = m_TargetTexture;
+			m_Camera.allowHDR = m_HDR;
+			m_Camera.clearFlags = m_ClearFlags;
+			m_Camera.backgroundColor = m_Background;
+			m_Camera.cullingMask = m_CullingMask;
+			m_Camera.fieldOfView = m_FieldOfView;
+			m_Camera.nearClipPlane = m_NearClipPlane;
+			m_Camera.farClipPlane = m_FarClipPlane;
+			m_Camera.rect = m_ViewportRect;
+			m_Camera.renderingPath = m_RenderingPath;
+			m_Camera.useOcclusionCulling = m_OcclusionCulling;
 			ApplyProjection();
 		}
 		
