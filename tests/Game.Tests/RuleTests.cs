@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The rules the jobs rest on: hit resolution, the battle HUD's colours and the choice of damage.
+	// The rules that play rests on: hit resolution, the battle HUD's colours and the choice of damage.
 	public class RuleTests
 	{
 		[Fact]

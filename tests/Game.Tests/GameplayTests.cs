@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The game's jobs, played through the example's scene with the keys a player presses.
-	public class JobTests
+	// The game as it is played: through the example's scene, with the keys a player presses.
+	public class GameplayTests
 	{
 		[Fact]
 		public void TheBreakdownOpensFromTheTitleAndAnyKeyReturns()
